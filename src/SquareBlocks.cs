@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the block type of one square.
+/// </summary>
+public class SquareBlocks
+{
+    public SquareType block;
+}
