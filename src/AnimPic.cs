@@ -78,6 +78,7 @@ public class AnimPic : MonoBehaviour
         {
             // The goal count rises only when the piece arrives, not when it starts flying.
             targetData.CurCount++;
+            targetData.param.Grow();
             targetData.flyCount--;
         }
         LevelManager.instance.flyCount--;

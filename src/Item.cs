@@ -153,7 +153,7 @@ public class Item : MonoBehaviour
 			// The left check needs col > 1, so column 1 never compares with column 0.
 			if (col > 1)
 			{
-				Square square = LevelManager.instance.GetSquare(row, col - 1);
+				Square square = LevelManager.instance.GetSquare(col - 1, row);
 				if (square != null && square.item != null && square.CanGoInto() && square.item.color == i)
 				{
 					flag = false;
@@ -161,7 +161,7 @@ public class Item : MonoBehaviour
 			}
 			if (col < LevelManager.instance.maxCols - 1)
 			{
-				Square square2 = LevelManager.instance.GetSquare(row, col + 1);
+				Square square2 = LevelManager.instance.GetSquare(col + 1, row);
 				if (square2 != null && square2.item != null && square2.CanGoOut() && square2.item.color == i)
 				{
 					flag = false;
@@ -169,7 +169,7 @@ public class Item : MonoBehaviour
 			}
 			if (row < LevelManager.instance.maxRows)
 			{
-				Square square3 = LevelManager.instance.GetSquare(row + 1, col);
+				Square square3 = LevelManager.instance.GetSquare(col, row + 1);
 				if (square3 != null && square3.item != null && square3.CanGoOut() && square3.item.color == i)
 				{
 					flag = false;

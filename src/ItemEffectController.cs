@@ -19,7 +19,7 @@ class ItemEffectController : MonoBehaviour
     private float scaleRate;
     private float scaleTimer;
 
-    public void SetIsScaling(bool isScalingValue) { isScaling = isScalingValue; }
+    public void SetIsScaling(bool value) { isScaling = value; }
 
     /// <summary>
     /// Lerp by scaleSpeed * deltaTime eases toward the target and may never reach it if scaleRate

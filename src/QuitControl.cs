@@ -8,7 +8,7 @@ public class QuitControl : MonoBehaviour
         // first.
         if (Data.saver.moves == 0)
         {
-            LevelManager.instance.gameStatus = GameState.QuitLevel;
+            LevelManager.instance.GameStatus = GameState.QuitLevel;
         }
         else
         {

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Analytics;
-using Stores.DataCollection;
-using Stores.GameplayOrder;
-using Stores.Substores.Shop;
 
 /// <summary>
 /// Shop logic for real-money coin packs and coin-priced items. Each coin-priced sale plays a sound
