@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -30,6 +31,18 @@ public static class Assets
         }
     }
 
+    /// <summary>
+    /// The data/ folder beside the working directory or the program, unless --data names one.
+    /// </summary>
+    static string FindData()
+    {
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "data", "level1.json")))
+                    return Path.Combine(dir.FullName, "data");
+        return "data";
+    }
+
     public static LevelData LoadLevel(string file)
     {
         var level = ScriptableObject.CreateInstance<LevelData>();
@@ -60,6 +73,7 @@ public static class Assets
         c.pets = new[] { cat, rabbit, wolf };
 
         // Every level file of data/, in name order: the first three make stage 1, the rest stage 2.
+        DataDir ??= FindData();
         LevelData[] levels = Directory.GetFiles(DataDir, "level*.json").OrderBy(f => f).Select(LoadLevel).ToArray();
         c.locations = new[]
         {

@@ -8,6 +8,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 /// <summary>
 /// The host: registers the scenes, starts Preload, then plays typed commands one a line and prints
 /// what changed on the screen.
@@ -33,12 +35,9 @@ public static class Program
                     return;
             }
         }
-        Assets.DataDir ??= FindData();
         Directory.CreateDirectory(Application.persistentDataPath);
 
-        SceneManager.Register("Preload", 0, Scenes.Preload);
-        SceneManager.Register("MetaScene", 1, Scenes.Meta);
-        SceneManager.Register("Intro", 2, Scenes.Intro);
+        Register();
         SceneManager.LoadScene("Preload");
         Host.Frame();
 
@@ -81,13 +80,11 @@ public static class Program
         }
     }
 
-    static string FindData()
+    internal static void Register()
     {
-        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                if (File.Exists(Path.Combine(dir.FullName, "data", "level1.json")))
-                    return Path.Combine(dir.FullName, "data");
-        return "data";
+        SceneManager.Register("Preload", 0, Scenes.Preload);
+        SceneManager.Register("MetaScene", 1, Scenes.Meta);
+        SceneManager.Register("Intro", 2, Scenes.Intro);
     }
 
     static bool LevelOpen => LevelManager.instance != null && LevelManager.instance.gameStatus != GameState.Map;
@@ -95,7 +92,7 @@ public static class Program
     /// <summary>
     /// What the screen shows, as named lines; `show` prints them all, other commands what changed.
     /// </summary>
-    static Dictionary<string, string> State()
+    internal static Dictionary<string, string> State()
     {
         var s = new Dictionary<string, string>();
         var preload = UnityEngine.Object.FindObjectOfType<PreloadManager>();
@@ -113,6 +110,9 @@ public static class Program
                         + ((n == "Sound" ? Data.saver.isSoundOn : Data.saver.isMusicOn) ? " (saved on)" : " (saved off)");
             s["pets"] = string.Join(" ", Data.consts.pets.Select(p => p.petType + (p.petSaver.isOpn ? "" : "(locked)") + " x" + p.petSaver.cnt));
         }
+        var switcher = UnityEngine.Object.FindObjectOfType<AudioSwitcher>();
+        if (switcher != null)
+            s["audio icons"] = string.Join(" ", new[] { switcher.SoundOn, switcher.SoundOff, switcher.MusicOn, switcher.MusicOff }.Where(g => g.activeSelf).Select(g => g.name));
         var stageScale = UnityEngine.Object.FindObjectOfType<StageScale>();
         if (stageScale != null && !LevelOpen)
         {
@@ -152,7 +152,7 @@ public static class Program
             Console.WriteLine("walking: " + agent.name + " at " + agent.transform.position + " " + agent.agentState);
     }
 
-    static void Click(string name)
+    internal static void Click(string name)
     {
         var button = Buttons().FirstOrDefault(b => b.name == name && b.interactable) ?? Buttons().FirstOrDefault(b => b.name == name);
         if (button == null || !button.interactable)
@@ -176,7 +176,7 @@ public static class Program
     /// <summary>
     /// Presses on the square, moves one square's width that way over a few frames, releases.
     /// </summary>
-    static void Drag(int col, int row, string dir)
+    internal static void Drag(int col, int row, string dir)
     {
         if (!LevelOpen)
         {
@@ -200,7 +200,7 @@ public static class Program
         Host.Frame();
     }
 
-    static void Tap(int col, int row)
+    internal static void Tap(int col, int row)
     {
         if (!LevelOpen)
         {

@@ -73,7 +73,7 @@ public static class Scenes
 
         // The map: title, stage path, play/present, hearts, tutorial hints and the popup buttons.
         var map = Ui.Go("Map", canvas).transform;
-        Ui.Label("Title", map, "Wild Sets").gameObject.AddComponent<NicerOutline>();
+        Ui.Label("Title", map, "Map").gameObject.AddComponent<NicerOutline>();
         var path = Ui.Go("Path", map);
         var stageScale = path.AddComponent<StageScale>();
         stageScale.content = path.transform;

@@ -289,6 +289,7 @@ public class LevelManager : MonoBehaviour
 				{
 					OnItemSelected(square);
 					ClearSelection();
+					pets.ForEach(p => p.UpdateUI());
 				}
 			}
 			else if (!DragBlocked && square != null && square.item != null)
