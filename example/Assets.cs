@@ -16,6 +16,15 @@ public static class Assets
 
     public static Consts Consts => consts ??= MakeConsts();
 
+    /// <summary>
+    /// Forgets the assets (for tests after Host.Reset, which destroys the pets' prefabs).
+    /// </summary>
+    public static void Reset()
+    {
+        consts = null;
+        saver = null;
+    }
+
     public static Saver Saver
     {
         get
@@ -34,9 +43,9 @@ public static class Assets
     /// <summary>
     /// The data/ folder beside the working directory or the program, unless --data names one.
     /// </summary>
-    static string FindData()
+    static string FindData([System.Runtime.CompilerServices.CallerFilePath] string source = "")
     {
-        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(source) })
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 if (File.Exists(Path.Combine(dir.FullName, "data", "level1.json")))
                     return Path.Combine(dir.FullName, "data");

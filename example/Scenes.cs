@@ -56,14 +56,14 @@ public static class Scenes
         }
 
         var particles = Ui.Add<ParticleManager>("ParticleManager", managers);
-        particles.particleCasesSlots = new ParticleCasesSlots { particleCases = Enum.GetNames(typeof(ParticleCases)).Select(n => Particle(n)).ToArray() };
+        particles.particleCasesSlots = new ParticleCasesSlots { particleCases = Enum.GetNames(typeof(ParticleCases)).Select(Particle).ToArray() };
 
         var popUps = new GameObject[Enum.GetValues(typeof(GameState)).Length];
         Ui.Add<PopUpManager>("PopUpManager", managers).popUpSlots = new PopUpSlots { popUps = popUps };
 
         var shop = Ui.Add<ShopManager>("ShopManager", managers);
         Ui.Set(shop, "ShopInAppItemsEnd", new[] { "1000", "5000", "10000" }.Select(n => Bought(n + " coins")).ToArray());
-        Ui.Set(shop, "ShopLocalItemsEnd", new[] { "Cat boost x5", "Rabbit boost x5", "Wolf boost x5", "5 lives", "5 moves" }.Select(n => Bought(n)).ToArray());
+        Ui.Set(shop, "ShopLocalItemsEnd", new[] { "Cat boost x5", "Rabbit boost x5", "Wolf boost x5", "5 lives", "5 moves" }.Select(Bought).ToArray());
         Ui.Add<Purchase>("Purchase", managers);
         Ui.Add<PurchaseHandler>("PurchaseHandler", managers);
         Ui.Add<PurchaseVerification>("PurchaseVerification", managers);
@@ -180,6 +180,7 @@ public static class Scenes
         var go = Host.Prefab(name);
         go.AddComponent<ParticleSystemRenderer>();
         go.AddComponent<ParticleSorting>();
+        go.AddComponent<StopActionDestroy>();
         return go.AddComponent<ParticleSystem>();
     }
 
@@ -252,5 +253,16 @@ public static class Scenes
         var buy = button.gameObject.AddComponent<BuyInApp>();
         buy.inAppItems = item;
         button.onClick.AddListener(buy.Buy);
+    }
+}
+
+/// <summary>
+/// A particle's "stop action: destroy": the effect goes away once played.
+/// </summary>
+public class StopActionDestroy : MonoBehaviour
+{
+    void Start()
+    {
+        Destroy(gameObject, 1f);
     }
 }

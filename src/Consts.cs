@@ -60,14 +60,15 @@ public class Consts : ScriptableObject
     }
 
     /// <summary>
-    /// Rewards the stage finished last: the saved progress already points at the stage after it.
+    /// Rewards the stage finished last: the saved progress already points at the stage after it
+    /// (the first one again after the last).
     /// </summary>
     public void GetStageReward()
     {
         int l = Data.saver.location, s = Data.saver.stage - 1;
         if (s < 0)
         {
-            l--;
+            l = (l + locations.Length - 1) % locations.Length;
             s = locations[l].gameStages.Length - 1;
         }
 
