@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -58,7 +57,8 @@ public abstract class Fixture : IDisposable
 		PetAgent.allPets.Clear();
 		Firebase.Auth.FirebaseAuth.DefaultInstance.SignOut();
 		UnityEngine.Advertisements.Advertisement.NextResult = UnityEngine.Advertisements.ShowResult.Finished;
-		UnityEngine.Networking.UnityWebRequest.BaseAddress = null;
+		// No request leaves the machine: a closed loopback port unless a test serves one.
+		UnityEngine.Networking.UnityWebRequest.BaseAddress = "http://127.0.0.1:1";
 		Assets.DataDir = Path.Combine(Root(), "data");
 		Scenes.LevelFile = level == null ? null : Path.Combine(Assets.DataDir, level);
 		Application.persistentDataPath = Dir;
@@ -69,11 +69,10 @@ public abstract class Fixture : IDisposable
 
 	protected static LevelManager Lm => LevelManager.instance;
 
-	protected LevelManager Play(string level = null)
+	protected void Play(string level = null)
 	{
 		Boot(level);
 		Program.Click("Play");
-		return Lm;
 	}
 
 	protected static string Screen(string key) => Program.State().TryGetValue(key, out string v) ? v : null;

@@ -1,9 +1,8 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -72,7 +71,7 @@ public class Rules : Fixture
 
 		Play();
 		var level = ScriptableObject.CreateInstance<LevelData>();
-		level.colorsSetter = new ColorsSetter { choosedColors = new[] { 0, 1, 2 }, itemsProportion = new[] { 1, 1, 1 } };
+		level.colorsSetter = new ColorsSetter { choosedColors = new[] { 0, 1, 2, 3 }, itemsProportion = new[] { 1, 1, 1, 1 } };
 		level.mapData = new MapData { width = 5, height = 5, squares = Enumerable.Repeat(1, 25).ToArray(), items = new int[25], tools = new byte[0] };
 		level.mapData.squares[0] = 0;
 		level.mapData.items[12] = 102;
@@ -89,9 +88,9 @@ public class Rules : Fixture
 
 		level.UsePlayItemsProportion = true;
 		level.playItemsProportion = new[] { 1, 1, 1 };
-		var picks = Enumerable.Range(0, 300).Select(i => level.GetNeedColor(new System.Collections.Generic.List<int> { 6, 3, 0 })).ToList();
+		var picks = Enumerable.Range(0, 300).Select(i => level.GetNeedColor(new List<int> { 6, 3, 0 })).ToList();
 		Assert.True(picks.Count(p => p == 2) > picks.Count(p => p == 1) && picks.Count(p => p == 2) > picks.Count(p => p == 0));
-		Assert.DoesNotContain(2, Enumerable.Range(0, 50).Select(i => level.GetNeedColor(new System.Collections.Generic.List<int> { 6, 3, 0 }, new System.Collections.Generic.List<int> { 0, 1 })));
+		Assert.DoesNotContain(2, Enumerable.Range(0, 50).Select(i => level.GetNeedColor(new List<int> { 6, 3, 0 }, new List<int> { 0, 1 })));
 	}
 
 	[Fact]
@@ -252,7 +251,6 @@ public class Rules : Fixture
 		Assert.True(Logged("[error] wrong parameters"));
 		Assert.Matches(@"\[firebase\] IAPVerificationResult .*productID=gold_1 .*result=Error", Out.ToString());
 		Assert.False(Logged("result=Started"));
-		UnityEngine.Networking.UnityWebRequest.BaseAddress = "http://127.0.0.1:1";
 		PurchaseVerification.instance.Request(new PurchaseInfo("app", "gold_1", "t", 0, 0.99m, "USD"));
 		for (int i = 0; i < 500 && !Logged("result=NetworkError"); i++)
 		{
