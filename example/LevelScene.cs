@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -111,7 +113,7 @@ public static class LevelScene
 	/// <summary>
 	/// The board for `show`: a cell is its piece (colour number, H/V line, B bomb, X cross bomb, R
 	/// rainbow, I ingredient, . none) then its square (g glass, i ice, c chains, # solid, T thriving),
-	/// + for a bonus move and * when lit for a pet; a blank cell has no square.
+	/// + for a bonus move, * when lit for a pet and ~ while the hint pulses it; a blank cell has no square.
 	/// </summary>
 	public static string Describe()
 	{
@@ -131,6 +133,9 @@ public static class LevelScene
 		}
 		return sb.ToString().TrimEnd();
 	}
+
+	// The pieces the AI's hint is pulsing (its list is private).
+	static readonly FieldInfo hint = typeof(AI).GetField("animatedItems", BindingFlags.NonPublic | BindingFlags.Instance);
 
 	static string Cell(Square s)
 	{
@@ -153,6 +158,8 @@ public static class LevelScene
 			text += "+";
 		if (s.light.color.a > 0f)
 			text += "*";
+		if (item != null && item.anim.lastPlayed == "tip1" && ((List<Item>)hint.GetValue(AI.instance)).Contains(item))
+			text += "~";
 		return text;
 	}
 }
