@@ -29,18 +29,6 @@ namespace UnityEngine.Events
 				(runtimeCalls ??= new List<UnityAction>()).Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			m_Calls?.RemoveAll(c => ReferenceEquals(c.target, call.Target) && c.method == call.Method.Name);
-			runtimeCalls?.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			m_Calls?.Clear();
-			runtimeCalls?.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (var c in m_Calls?.ToArray() ?? new PersistentCall[0])

@@ -39,7 +39,6 @@ namespace UnityEngine
 			Host.ActivationChanged(this, was);
 		}
 
-		public bool CompareTag(string tag) => this.tag == tag;
 
 		public T GetComponent<T>()
 		{

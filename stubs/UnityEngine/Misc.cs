@@ -50,7 +50,6 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 		float UnitsPerPixel => 2f * orthographicSize / Screen.height;
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
@@ -148,7 +147,6 @@ namespace UnityEngine
 	public sealed class HideInInspector : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
 	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
 	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8f) { } }
 	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
 	[AttributeUsage(AttributeTargets.Class)]
@@ -204,10 +202,8 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) => parameters[name] = value;
 		public bool GetBool(string name) => Get<bool>(name);
 		public void SetInteger(string name, int value) => parameters[name] = value;
-		public int GetInteger(string name) => Get<int>(name);
 		public void SetFloat(string name, float value) => parameters[name] = value;
 		public float GetFloat(string name) => Get<float>(name);
-		public void SetTrigger(string name) => parameters[name] = true;
 	}
 
 	public class Renderer : Component
@@ -241,7 +237,6 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
 		public bool loop;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		double until;

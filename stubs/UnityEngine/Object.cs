@@ -81,7 +81,6 @@ namespace UnityEngine
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
 		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string tag) => go.tag == tag;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -111,8 +110,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() => Host.StopCoroutines(c => ReferenceEquals(c.owner, this));
 
 		public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Host.time + time));
-		public void CancelInvoke() => Host.invokes.RemoveAll(i => ReferenceEquals(i.mb, this));
-		public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => ReferenceEquals(i.mb, this) && i.name == methodName);
 
 	}
 }
