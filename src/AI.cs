@@ -84,6 +84,9 @@ public class AI : MonoBehaviour
         int levelRows;
         int levelCols;
 
+        if (LevelManager.instance == null)
+            return false;
+
         // With no board given, a snapshot of the live level is built; missing squares become type
         // None with color -1.
         if (basicSquares == null)
@@ -122,11 +125,6 @@ public class AI : MonoBehaviour
             levelCols = basicSquares.GetUpperBound(0) + 1;
             levelRows = basicSquares.GetUpperBound(1) + 1;
         }
-
-        // Checked only after the snapshot, which already reads LevelManager.instance when no board
-        // is given.
-        if (LevelManager.instance == null)
-            return false;
 
         if (LevelManager.instance.gameStatus != GameState.Playing && LevelManager.instance.gameStatus != GameState.RegenLevel)
             return false;

@@ -78,6 +78,10 @@ public class AdsManager : MonoBehaviour
             case ShowResult.Failed:
                 Debug.LogError("The ad failed to be shown.");
                 AnaliticsEventsManager.SendEvent("AdsFailed");
+                if (currentFallback != null)
+                {
+                    currentFallback.Invoke();
+                }
                 break;
         }
         // Cleared after every result so a later ad does not reuse the previous caller or fallback.

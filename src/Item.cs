@@ -150,8 +150,7 @@ public class Item : MonoBehaviour
 		for (int i = 0; i < LevelManager.instance.colorLimit; i++)
 		{
 			bool flag = true;
-			// The left check needs col > 1, so column 1 never compares with column 0.
-			if (col > 1)
+			if (col > 0)
 			{
 				Square square = LevelManager.instance.GetSquare(col - 1, row);
 				if (square != null && square.item != null && square.CanGoInto() && square.item.color == i)

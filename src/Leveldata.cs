@@ -132,7 +132,7 @@ public class LevelData : ScriptableObject {
 	/// </summary>
 	public int GetNeedColor (List<int> curColors, float difficulty, List<int> fromColors = null) {
 		if (!LevelManager.instance.IsTarget (Target.SCORE) || LevelManager.instance.IsTarget (Target.COLLECT)) {
-			return GetNeedColor (curColors);
+			return GetNeedColor (curColors, fromColors);
 		}
 		int[] props;
 		if (UsePlayItemsProportion) {
@@ -208,12 +208,12 @@ public class LevelData : ScriptableObject {
 			}
 			for (int i = 0; i < list.Count; i++) {
 
-				// If fromColors leaves no candidates, the list is empty and list[0] throws.
+				// If fromColors leaves no candidates, the most needed colour of all is taken below.
 				if (i == list.Count - 1 || UnityEngine.Random.Range (0f, 1f) < 0.75f) {
 					return list[i].col;
 				}
 			}
-			needCol = list[0].col;
+			needCol = GetNeedColor (curColors, difficulty);
 		}
 
 		return needCol;
@@ -364,9 +364,9 @@ public class LevelData : ScriptableObject {
 	}
 
 	/// <summary>
-	/// Fills free cells at random, never making a line of three, and retries the whole board until
-	/// a move is possible, unless GenNoMatch is set. Stops after 2000 attempts; always returns
-	/// true.
+	/// Fills free cells at random, never making a line of three, and retries the whole board when a
+	/// cell fits no colour, or until a move is possible, unless GenNoMatch is set. Stops after 2000
+	/// attempts; always returns true.
 	/// </summary>
 	public bool FillArray (int[, ] fieldArray, bool fromCurrent = false) {
 		int CIteration = 2000;
@@ -375,8 +375,9 @@ public class LevelData : ScriptableObject {
 		SquareType[, ] obstacleArray = new SquareType[mapData.height, mapData.width];
 		PrepareObstacle (obstacleArray, fromCurrent);
 
+		int countUnset;
 		do {
-			int countUnset = PrepareArray (fieldArray, fromCurrent);
+			countUnset = PrepareArray (fieldArray, fromCurrent);
 			if (countUnset == 0)
 				return true;
 			int[] colorsPool = CalcColorsPool (countUnset);
@@ -418,8 +419,8 @@ public class LevelData : ScriptableObject {
 					positionColid++;
 				} while (!CanPosition (fieldArray, i, j, colorToSet));
 
-				// If no colour fits, the cell stays -2 and another random cell is tried on the
-				// next pass.
+				// If no colour fits, the cell never will on this board, so the board is started
+				// again.
 				if (CanPosition (fieldArray, i, j, colorToSet) && fieldArray[i, j] == -2) {
 					fieldArray[i, j] = colorToSet;
 					countUnset--;
@@ -429,6 +430,8 @@ public class LevelData : ScriptableObject {
 						// Pool counts can go below zero; they only set the order of colours.
 						colorsPool[colorToSet]--;
 					}
+				} else {
+					break;
 				}
 
 			} while (countUnset > 0 && CIteration > 0);
@@ -456,7 +459,7 @@ public class LevelData : ScriptableObject {
 			Debug.Log ("cI" + CIteration + "Match: " + match);
 			PrintField (fieldArray);
 
-		} while (CIteration != 0 && (!GenNoMatch && !match));
+		} while (CIteration != 0 && (countUnset > 0 || !GenNoMatch && !match));
 
 		return true;
 	}

@@ -62,6 +62,8 @@ public class ParamTarget : MonoBehaviour
     {
         lastTime = 0;
         alert = false;
+        growStarted = false;
+        image.transform.localScale = Vector3.one;
     }
 
     bool growStarted;

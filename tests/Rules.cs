@@ -85,12 +85,22 @@ public class Rules : Fixture
 				if (a[r, c] >= 0)
 					Assert.False(c > 1 && a[r, c - 1] == a[r, c] && a[r, c - 2] == a[r, c] || r > 1 && a[r - 1, c] == a[r, c] && a[r - 2, c] == a[r, c]);
 		Assert.True(AI.instance.CheckPossibleCombines(true, board));
+		// Three colours: with this seed a cell fits no colour, and the board is started again.
+		level.colorsSetter = new ColorsSetter { choosedColors = new[] { 0, 1, 2 }, itemsProportion = new[] { 1, 1, 1 } };
+		level.mapData = new MapData { width = 5, height = 5, squares = Enumerable.Repeat(1, 25).ToArray(), items = new int[25], tools = new byte[0] };
+		UnityEngine.Random.InitState(12);
+		Assert.True(System.Threading.Tasks.Task.Run(level.GenColors).Wait(10000));
+		Assert.DoesNotContain(-2, level.arr.Cast<int>());
 
 		level.UsePlayItemsProportion = true;
 		level.playItemsProportion = new[] { 1, 1, 1 };
 		var picks = Enumerable.Range(0, 300).Select(i => level.GetNeedColor(new List<int> { 6, 3, 0 })).ToList();
 		Assert.True(picks.Count(p => p == 2) > picks.Count(p => p == 1) && picks.Count(p => p == 2) > picks.Count(p => p == 0));
 		Assert.DoesNotContain(2, Enumerable.Range(0, 50).Select(i => level.GetNeedColor(new List<int> { 6, 3, 0 }, new List<int> { 0, 1 })));
+		// A score level whose neighbours leave no allowed colour; then a collect level keeps the allowed ones.
+		Assert.InRange(level.GetNeedColor(new List<int> { 6, 3, 0 }, 1f, new List<int>()), 0, 2);
+		Play("level2.json");
+		Assert.DoesNotContain(2, Enumerable.Range(0, 50).Select(i => level.GetNeedColor(new List<int> { 6, 3, 0 }, 1f, new List<int> { 0, 1 })));
 	}
 
 	[Fact]
@@ -273,6 +283,12 @@ public class Rules : Fixture
 		Program.Click("WatchAd");
 		Assert.Equal(6, Data.saver.lifes);
 		Assert.True(Logged("[firebase] AdsFailed"));
+		bool fellBack = false;
+		var fallback = new UnityEngine.Events.UnityEvent();
+		fallback.AddListener(() => fellBack = true);
+		AdsManager.instance.ShowRewardedAd(new UnityEngine.Events.UnityEvent(), "rewardedVideo", null, fallback);
+		Host.Frame();
+		Assert.True(fellBack);
 	}
 
 	[Fact]
