@@ -205,7 +205,7 @@ public class Item : MonoBehaviour
 			// and to 0 once it is reached, which steers GetNeedColor.
 			if (LevelManager.instance.IsTarget(Target.SCORE))
 			{
-				if ((float)LevelManager.instance.GetScoreOnStep() < LevelManager.instance.GetTarget(Target.SCORE).collectCount)
+				if (LevelManager.instance.GetScoreOnStep() < LevelManager.instance.GetTarget(Target.SCORE).collectCount)
 				{
 					SliderDif.instance.slider.value = 1f;
 				}
@@ -274,7 +274,7 @@ public class Item : MonoBehaviour
 			return;
 		}
 		// Lower rows fall faster per cell: 0.18 - row*0.007, e.g. row 10 gives 0.11 s per square.
-		duration = baseDuration - (float)square.row * 0.007f;
+		duration = baseDuration - square.row * 0.007f;
 		// The appear animation starts 0.25 s before activationTime, so the piece is already
 		// visible when it starts to move.
 		if (!IsActivated && Time.time > activationTime - 0.25f)
@@ -479,7 +479,7 @@ public class Item : MonoBehaviour
 		{
 			// A swap needs both squares flagged MOVABLE_ITEM. An empty movable neighbour is also
 			// allowed.
-			if (((Enum)switchItem.square.squareType).HasFlag((Enum)SquareType.MOVABLE_ITEM) && ((Enum)square.squareType).HasFlag((Enum)SquareType.MOVABLE_ITEM))
+			if (switchItem.square.squareType.HasFlag(SquareType.MOVABLE_ITEM) && square.squareType.HasFlag(SquareType.MOVABLE_ITEM))
 			{
 				StartCoroutine(Switching());
 			}
@@ -488,7 +488,7 @@ public class Item : MonoBehaviour
 				ResetDrag();
 			}
 		}
-		else if (neighborSquare != null && ((Enum)neighborSquare.squareType).HasFlag((Enum)SquareType.MOVABLE_ITEM) && ((Enum)square.squareType).HasFlag((Enum)SquareType.MOVABLE_ITEM))
+		else if (neighborSquare != null && neighborSquare.squareType.HasFlag(SquareType.MOVABLE_ITEM) && square.squareType.HasFlag(SquareType.MOVABLE_ITEM))
 		{
 			StartCoroutine(Switching());
 		}
@@ -515,7 +515,7 @@ public class Item : MonoBehaviour
 			square.item = switchItem;
 			int matchesHere = neighborSquare.FindMatches(neighborSquare.item.color).Count;
 			int matchesInNeithborItem = 0;
-			if ((bool)switchItem)
+			if (switchItem != null)
 			{
 				matchesInNeithborItem = square.FindMatches(square.item.color).Count;
 			}
@@ -549,7 +549,7 @@ public class Item : MonoBehaviour
 			}
 			// The swap is kept with 3+ matched pieces, with a special combo, or when a line/bomb
 			// piece moves into an empty square.
-			if (matchesHere < 3 && !((bool)switchItem && IsMatchWithSpecial(this, switchItem)) && !(switchItem == null && IsBomb()))
+			if (matchesHere < 3 && !(switchItem != null && IsMatchWithSpecial(this, switchItem)) && !(switchItem == null && IsBomb()))
 			{
 				neighborSquare.item = switchItem;
 				square.item = this;
@@ -565,7 +565,7 @@ public class Item : MonoBehaviour
 						LevelManager.instance.curLevel.NextTutorStep();
 					}
 				}
-				if ((bool)switchItem)
+				if (switchItem != null)
 				{
 					switchItem.square = square;
 				}
@@ -599,7 +599,7 @@ public class Item : MonoBehaviour
 				}
 				// The neighbour's own match can also make a special piece. It then becomes
 				// lastDraggedItem so the new piece spawns where it is.
-				if ((bool)switchItem)
+				if (switchItem != null)
 				{
 					switch (matchesInNeithborItem)
 					{
@@ -628,7 +628,7 @@ public class Item : MonoBehaviour
 				{
 					LevelManager.instance.destroyAnyway.Add(this);
 				}
-				if ((bool)switchItem)
+				if (switchItem != null)
 				{
 					if (switchItem.IsBomb())
 					{
@@ -1048,22 +1048,22 @@ public class Item : MonoBehaviour
 				Square square = LevelManager.instance.GetSquare(s.col + i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col + i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * num2);
 				}
 			}
 		}
@@ -1114,22 +1114,22 @@ public class Item : MonoBehaviour
 				Square square = LevelManager.instance.GetSquare(s.col + j, s.row + i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col - j, s.row + i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col + j, s.row - i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * num2);
 				}
 				square = LevelManager.instance.GetSquare(s.col - j, s.row - i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, (float)i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * num2);
 				}
 			}
 		}
@@ -1258,7 +1258,7 @@ public class Item : MonoBehaviour
 					LevelManager.instance.curLevel.NextTutorStep();
 				}
 			}
-			DestroyItem(this, "", explEffect: false, explosion: true);
+			DestroyItem(showScore: true, "", explEffect: false, explosion: true);
 			LevelManager.instance.FindMatches();
 			return true;
 		}
