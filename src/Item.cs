@@ -130,11 +130,11 @@ public class Item : MonoBehaviour
 	/// </summary>
 	public void AddBonusMove()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/bonusMove")) as GameObject;
-		gameObject.transform.SetParent(base.transform);
-		gameObject.name = "bonusMove";
-		gameObject.transform.localScale = Vector3.one * 2f;
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject bonusMove = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/bonusMove")) as GameObject;
+		bonusMove.transform.SetParent(base.transform);
+		bonusMove.name = "bonusMove";
+		bonusMove.transform.localScale = Vector3.one * 2f;
+		bonusMove.transform.localPosition = Vector3.zero;
 		hasBonusMove = true;
 	}
 
@@ -149,34 +149,34 @@ public class Item : MonoBehaviour
 		List<int> list = new List<int>();
 		for (int i = 0; i < LevelManager.instance.colorLimit; i++)
 		{
-			bool flag = true;
+			bool allowed = true;
 			if (col > 0)
 			{
-				Square square = LevelManager.instance.GetSquare(col - 1, row);
-				if (square != null && square.item != null && square.CanGoInto() && square.item.color == i)
+				Square left = LevelManager.instance.GetSquare(col - 1, row);
+				if (left != null && left.item != null && left.CanGoInto() && left.item.color == i)
 				{
-					flag = false;
+					allowed = false;
 				}
 			}
 			if (col < LevelManager.instance.maxCols - 1)
 			{
-				Square square2 = LevelManager.instance.GetSquare(col + 1, row);
-				if (square2 != null && square2.item != null && square2.CanGoOut() && square2.item.color == i)
+				Square right = LevelManager.instance.GetSquare(col + 1, row);
+				if (right != null && right.item != null && right.CanGoOut() && right.item.color == i)
 				{
-					flag = false;
+					allowed = false;
 				}
 			}
 			if (row < LevelManager.instance.maxRows)
 			{
-				Square square3 = LevelManager.instance.GetSquare(col, row + 1);
-				if (square3 != null && square3.item != null && square3.CanGoOut() && square3.item.color == i)
+				Square below = LevelManager.instance.GetSquare(col, row + 1);
+				if (below != null && below.item != null && below.CanGoOut() && below.item.color == i)
 				{
-					flag = false;
+					allowed = false;
 				}
 			}
 			// exceptColor is dropped from the candidates here, and again below if level data
 			// picked it.
-			if (flag && i != exceptColor)
+			if (allowed && i != exceptColor)
 			{
 				list.Add(i);
 			}
@@ -355,9 +355,9 @@ public class Item : MonoBehaviour
 					{
 						// With two or more cells left, the position is blended toward the second
 						// cell so the path curves instead of stopping at each square.
-						Vector3 b = Vector3.LerpUnclamped(startPos, nextSquares[0].transform.position, time / duration);
-						Vector3 b2 = Vector3.LerpUnclamped(startPos, nextSquares[1].transform.position, time / duration / 2f);
-						base.transform.position = Vector3.LerpUnclamped(b, b2, time / duration * 0.3f);
+						Vector3 towardNext = Vector3.LerpUnclamped(startPos, nextSquares[0].transform.position, time / duration);
+						Vector3 towardSecond = Vector3.LerpUnclamped(startPos, nextSquares[1].transform.position, time / duration / 2f);
+						base.transform.position = Vector3.LerpUnclamped(towardNext, towardSecond, time / duration * 0.3f);
 					}
 					time += Time.deltaTime;
 				}
@@ -514,13 +514,13 @@ public class Item : MonoBehaviour
 			neighborSquare.item = this;
 			square.item = switchItem;
 			int matchesHere = neighborSquare.FindMatches(neighborSquare.item.color).Count;
-			int matchesInNeithborItem = 0;
+			int matchesInNeighborItem = 0;
 			if (switchItem != null)
 			{
-				matchesInNeithborItem = square.FindMatches(square.item.color).Count;
+				matchesInNeighborItem = square.FindMatches(square.item.color).Count;
 			}
 			int matchesHereOneColor = matchesHere;
-			matchesHere += matchesInNeithborItem;
+			matchesHere += matchesInNeighborItem;
 			// Two ingredients swapped together never count as a match.
 			if (currentType == ItemsTypes.INGREDIENT && switchItem != null && switchItem.currentType == ItemsTypes.INGREDIENT)
 			{
@@ -601,7 +601,7 @@ public class Item : MonoBehaviour
 				// lastDraggedItem so the new piece spawns where it is.
 				if (switchItem != null)
 				{
-					switch (matchesInNeithborItem)
+					switch (matchesInNeighborItem)
 					{
 					case 4:
 						switchItem.SetStrippedExtra(startPos - square.transform.position);
@@ -614,7 +614,7 @@ public class Item : MonoBehaviour
 						LevelManager.instance.lastSwitchedItem = this;
 						break;
 					default:
-						if (matchesInNeithborItem >= 6)
+						if (matchesInNeighborItem >= 6)
 						{
 							switchItem.NextType = ItemsTypes.BOMB_CROSS;
 							LevelManager.instance.lastDraggedItem = switchItem;
@@ -673,13 +673,13 @@ public class Item : MonoBehaviour
 	/// </summary>
 	private void SwitchItems(Transform first, Transform second, Vector3 startPos, Vector3 endPos, float distCovered, Vector3 _locScale)
 	{
-		Vector3 vector = new Vector3(0f, 2f, -10f);
-		Vector3 vector2 = new Vector3(0f, -2f, 2f);
-		first.position = Vector3.Lerp(startPos, endPos + vector * LevelManager.instance.scaleCurve.Evaluate(distCovered), distCovered);
+		Vector3 firstArc = new Vector3(0f, 2f, -10f);
+		Vector3 secondArc = new Vector3(0f, -2f, 2f);
+		first.position = Vector3.Lerp(startPos, endPos + firstArc * LevelManager.instance.scaleCurve.Evaluate(distCovered), distCovered);
 		first.localScale = _locScale * (1f + LevelManager.instance.scaleCurve.Evaluate(distCovered));
 		if (second != null)
 		{
-			second.transform.position = Vector3.Lerp(endPos, startPos + vector2 * LevelManager.instance.scaleCurve.Evaluate(distCovered), distCovered);
+			second.transform.position = Vector3.Lerp(endPos, startPos + secondArc * LevelManager.instance.scaleCurve.Evaluate(distCovered), distCovered);
 			second.transform.localScale = _locScale * (1f - LevelManager.instance.scaleCurve.Evaluate(distCovered));
 		}
 	}
@@ -818,11 +818,11 @@ public class Item : MonoBehaviour
 		}
 		// The enum value minus 1 picks the sprite, so the first four types after NONE index
 		// specialItems 0..3. Rainbow uses index 4.
-		int num = (int)(NextType - 1);
-		if (num >= 0 && num < 4)
+		int spriteIndex = (int)(NextType - 1);
+		if (spriteIndex >= 0 && spriteIndex < 4)
 		{
-			sprRenderer.sprite = Data.consts.specialItems[num];
-			sprShadowRenderer.sprite = Data.consts.specialItemShadows[num];
+			sprRenderer.sprite = Data.consts.specialItems[spriteIndex];
+			sprShadowRenderer.sprite = Data.consts.specialItemShadows[spriteIndex];
 			SetScaling(value: true);
 		}
 		else if (NextType == ItemsTypes.RAINBOW)
@@ -832,11 +832,11 @@ public class Item : MonoBehaviour
 		}
 		else if (NextType == ItemsTypes.INGREDIENT)
 		{
-			int num2 = 0;
-			color = 1000 + num2;
+			int ingredientIndex = 0;
+			color = 1000 + ingredientIndex;
 			currentType = ItemsTypes.INGREDIENT;
-			sprRenderer.sprite = Data.consts.ingridients[num2];
-			sprShadowRenderer.sprite = Data.consts.ingridientShadows[num2];
+			sprRenderer.sprite = Data.consts.ingridients[ingredientIndex];
+			sprShadowRenderer.sprite = Data.consts.ingridientShadows[ingredientIndex];
 			base.name = "ingredient_" + color;
 		}
 		if (NextType != ItemsTypes.NONE)
@@ -858,11 +858,11 @@ public class Item : MonoBehaviour
 		}
 		destroying = true;
 		anim.Stop();
-		int num = LevelManager.instance.CheckCollectedTarget(base.gameObject);
+		int targetIndex = LevelManager.instance.CheckCollectedTarget(base.gameObject);
 		LevelManager.instance.PopupScore(LevelManager.instance.scoreForItem, base.transform.position, color);
 		// A fly-to-target copy is spawned only while collected plus in-flight stays below the
 		// goal, so counts never overshoot.
-		if (num >= 0 && LevelManager.instance.targetDataProgresses[num].CurCount + LevelManager.instance.targetDataProgresses[num].flyCount < LevelManager.instance.targetDataProgresses[num].collectCount)
+		if (targetIndex >= 0 && LevelManager.instance.targetDataProgresses[targetIndex].CurCount + LevelManager.instance.targetDataProgresses[targetIndex].flyCount < LevelManager.instance.targetDataProgresses[targetIndex].collectCount)
 		{
 			GameObject obj = UnityEngine.Object.Instantiate(sprRenderer.gameObject, LevelManager.instance.GameField);
 			AnimPic animPic = obj.AddComponent<AnimPic>();
@@ -871,9 +871,9 @@ public class Item : MonoBehaviour
 			animPic.Target = animPic.transform;
 			animPic.StartPos = base.transform.position;
 			animPic.StartScale = base.transform.localScale;
-			animPic.EndPos = LevelManager.instance.targetDataProgresses[num].param.image.transform.position;
+			animPic.EndPos = LevelManager.instance.targetDataProgresses[targetIndex].param.image.transform.position;
 			animPic.animTime = 0.8f;
-			animPic.targetData = LevelManager.instance.targetDataProgresses[num];
+			animPic.targetData = LevelManager.instance.targetDataProgresses[targetIndex];
 			animPic.StartAnim();
 		}
 		GenerateDestroyEffects(explEffect);
@@ -977,8 +977,8 @@ public class Item : MonoBehaviour
 				PlayDestroyAnimation("destroy");
 			}
 			UnityEngine.Object.Instantiate(ParticleManager.GetParticles(ParticleCases.DESTROY_ITEM), base.transform.position, Quaternion.identity);
-			GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Effects/Firework"), base.transform.position, Quaternion.identity) as GameObject;
-			UnityEngine.Object.Destroy(obj, 1f);
+			GameObject firework = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Effects/Firework"), base.transform.position, Quaternion.identity) as GameObject;
+			UnityEngine.Object.Destroy(firework, 1f);
 		}
 		else if (currentType != ItemsTypes.INGREDIENT && currentType != ItemsTypes.RAINBOW)
 		{
@@ -989,8 +989,8 @@ public class Item : MonoBehaviour
 			UnityEngine.Object.Instantiate(ParticleManager.GetParticles(ParticleCases.DESTROY_ITEM), base.transform.position, Quaternion.identity);
 			if (explEffect)
 			{
-				GameObject obj2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Effects/Replace"), base.transform.position, Quaternion.identity) as GameObject;
-				UnityEngine.Object.Destroy(obj2, 0.3f);
+				GameObject replaceEffect = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Effects/Replace"), base.transform.position, Quaternion.identity) as GameObject;
+				UnityEngine.Object.Destroy(replaceEffect, 0.3f);
 			}
 		}
 		else if (playAnim)
@@ -1037,33 +1037,33 @@ public class Item : MonoBehaviour
 		}
 		// Neighbours up to 2 cells off the line get pushed. The waves are delayed i*0.04 s, so the
 		// farthest (i = 20) start 0.8 s later.
-		int num = 2;
-		float num2 = 0.04f;
+		int reach = 2;
+		float delayStep = 0.04f;
 		float power = 0.15f;
 		float duration = 0.35f;
 		for (int i = 0; i <= 20; i++)
 		{
-			for (int j = 1; j <= num; j++)
+			for (int j = 1; j <= reach; j++)
 			{
 				Square square = LevelManager.instance.GetSquare(s.col + i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col + i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col + i, s.row), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col - i, s.row), square, power, duration, i * delayStep);
 				}
 			}
 		}
@@ -1103,33 +1103,33 @@ public class Item : MonoBehaviour
 				columnSquaresObstacle.DestroyBlock(explosion: true);
 			}
 		}
-		int num = 2;
-		float num2 = 0.04f;
+		int reach = 2;
+		float delayStep = 0.04f;
 		float power = 0.15f;
 		float duration = 0.35f;
 		for (int i = 0; i <= 20; i++)
 		{
-			for (int j = 1; j <= num; j++)
+			for (int j = 1; j <= reach; j++)
 			{
 				Square square = LevelManager.instance.GetSquare(s.col + j, s.row + i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col - j, s.row + i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row + i), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col + j, s.row - i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * delayStep);
 				}
 				square = LevelManager.instance.GetSquare(s.col - j, s.row - i);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * num2);
+					square.item.AddOffset(LevelManager.instance.GetSquare(s.col, s.row - i), square, power, duration, i * delayStep);
 				}
 			}
 		}
@@ -1165,11 +1165,11 @@ public class Item : MonoBehaviour
 				}
 			}
 		}
-		foreach (Square item2 in LevelManager.instance.GetSquaresRomb(s))
+		foreach (Square obstacle in LevelManager.instance.GetSquaresRomb(s))
 		{
-			if (item2 != null)
+			if (obstacle != null)
 			{
-				item2.DestroyBlock(explosion: true);
+				obstacle.DestroyBlock(explosion: true);
 			}
 		}
 		// The centre piece's type is cleared first so its destruction doesn't set off this bomb
@@ -1180,32 +1180,32 @@ public class Item : MonoBehaviour
 			s.item.DestroyItem(showScore: true, "", explEffect: false, explosion: true);
 		}
 		// Every piece within 4 cells on each axis is pushed outward from the centre, all at once.
-		int num = 4;
-		float num2 = 0.6f;
+		int radius = 4;
+		float power = 0.6f;
 		float duration = 0.4f;
-		for (int i = 0; i <= num; i++)
+		for (int i = 0; i <= radius; i++)
 		{
-			for (int j = 0; j <= num; j++)
+			for (int j = 0; j <= radius; j++)
 			{
 				Square square = LevelManager.instance.GetSquare(s.col + i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(s, square, num2, duration, 0f);
+					square.item.AddOffset(s, square, power, duration, 0f);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row + j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(s, square, num2, duration, 0f);
+					square.item.AddOffset(s, square, power, duration, 0f);
 				}
 				square = LevelManager.instance.GetSquare(s.col + i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(s, square, num2, duration, 0f);
+					square.item.AddOffset(s, square, power, duration, 0f);
 				}
 				square = LevelManager.instance.GetSquare(s.col - i, s.row - j);
 				if (square != null && square.item != null)
 				{
-					square.item.AddOffset(s, square, num2, duration, 0f);
+					square.item.AddOffset(s, square, power, duration, 0f);
 				}
 			}
 		}
@@ -1213,19 +1213,17 @@ public class Item : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Marks every object tagged "Item" that has colour p. Every such object must carry an Item
+	/// Marks every object tagged "Item" that has the colour. Every such object must carry an Item
 	/// component.
 	/// </summary>
-	public static void DestroyColor(int p)
+	public static void DestroyColor(int color)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Item");
-		GameObject[] array2 = array;
-		foreach (GameObject gameObject in array2)
+		foreach (GameObject itemObject in GameObject.FindGameObjectsWithTag("Item"))
 		{
-			Item component = gameObject.GetComponent<Item>();
-			if (component.color == p)
+			Item item = itemObject.GetComponent<Item>();
+			if (item.color == color)
 			{
-				LevelManager.instance.destroyAnyway.Add(component);
+				LevelManager.instance.destroyAnyway.Add(item);
 			}
 		}
 	}
