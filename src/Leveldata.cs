@@ -69,13 +69,13 @@ public class LevelData : ScriptableObject {
 		float totalOnField = curColors.Sum ();
 		float totalProp = 0;
 		for (int i = 0; i < props.Length; i++) {
-			totalProp += (float) props[i];
+			totalProp += props[i];
 		}
 
 		// Colours with proportion 0 keep expectation 0 and so sort last.
 		for (int i = 0; i < props.Length; i++) {
 			if (props[i] > 0) {
-				expt[i] = (float) props[i] / totalProp * totalOnField;
+				expt[i] = props[i] / totalProp * totalOnField;
 			}
 		}
 		float min = float.MinValue;
@@ -148,7 +148,7 @@ public class LevelData : ScriptableObject {
 		// Here expt starts as the current share of each colour on the field, not the target share.
 		for (int i = 0; i < curColors.Count; i++) {
 			if (props[i] > 0) {
-				expt[i] = (float) curColors[i] / totalOnField;
+				expt[i] = curColors[i] / totalOnField;
 			}
 		}
 
@@ -323,7 +323,7 @@ public class LevelData : ScriptableObject {
 		for (int i = 0; i < colorsSetter.itemsProportion.Length; i++) {
 			sumInts += colorsSetter.itemsProportion[i];
 		}
-		float coefWith3 = (float) (countUsed) / (float) sumInts;
+		float coefWith3 = (float) countUsed / sumInts;
 		int[] ret = new int[colorsSetter.itemsProportion.Length];
 		for (int i = 0; i < colorsSetter.itemsProportion.Length; i++) {
 			ret[i] = (int) (colorsSetter.itemsProportion[i] * coefWith3) + 3;
@@ -491,54 +491,54 @@ public class LevelData : ScriptableObject {
 	}
 
 	/// <summary>
-	/// CellX is the row index and CellY the column despite the names. Rejects a colour that would
-	/// finish three in a row with two neighbours on one side or one on each side.
+	/// Rejects a colour that would finish three in a row with two neighbours on one side or one on
+	/// each side.
 	/// </summary>
-	public static bool CanPosition (int[, ] array, int CellX, int CellY, int color) {
-		int minX = Math.Max (CellX - 2, array.GetLowerBound (0));
-		int maxX = Math.Min (CellX + 2, array.GetUpperBound (0));
+	public static bool CanPosition (int[, ] array, int row, int col, int color) {
+		int minRow = Math.Max (row - 2, array.GetLowerBound (0));
+		int maxRow = Math.Min (row + 2, array.GetUpperBound (0));
 
-		int minY = Math.Max (CellY - 2, array.GetLowerBound (1));
-		int maxY = Math.Min (CellY + 2, array.GetUpperBound (1));
+		int minCol = Math.Max (col - 2, array.GetLowerBound (1));
+		int maxCol = Math.Min (col + 2, array.GetUpperBound (1));
 
-		int xCount = 0;
-		if (CellX - 1 >= 0 && CellX + 1 <= array.GetUpperBound (0) && array[CellX - 1, CellY] == color && array[CellX + 1, CellY] == color) {
-			xCount = 2;
+		int verticalCount = 0;
+		if (row - 1 >= 0 && row + 1 <= array.GetUpperBound (0) && array[row - 1, col] == color && array[row + 1, col] == color) {
+			verticalCount = 2;
 		}
-		int yCount = 0;
-		if (CellY - 1 >= 0 && CellY + 1 <= array.GetUpperBound (1) && array[CellX, CellY - 1] == color && array[CellX, CellY + 1] == color) {
-			yCount = 2;
+		int horizontalCount = 0;
+		if (col - 1 >= 0 && col + 1 <= array.GetUpperBound (1) && array[row, col - 1] == color && array[row, col + 1] == color) {
+			horizontalCount = 2;
 		}
 
-		int Left = 0;
+		int above = 0;
 		// Counts matches within two cells; two counts only if both are adjacent and of this
 		// colour, as anything else in range breaks the line.
-		for (int i = minX; i < CellX; i++) {
-			if (array[i, CellY] == color) {
-				Left++;
+		for (int i = minRow; i < row; i++) {
+			if (array[i, col] == color) {
+				above++;
 			}
 		}
-		int Right = 0;
-		for (int i = CellX + 1; i <= maxX; i++) {
-			if (array[i, CellY] == color) {
-				Right++;
-			}
-		}
-
-		int Down = 0;
-		for (int j = minY; j < CellY; j++) {
-			if (array[CellX, j] == color) {
-				Down++;
-			}
-		}
-		int Up = 0;
-		for (int j = CellY + 1; j <= maxY; j++) {
-			if (array[CellX, j] == color) {
-				Up++;
+		int below = 0;
+		for (int i = row + 1; i <= maxRow; i++) {
+			if (array[i, col] == color) {
+				below++;
 			}
 		}
 
-		return !(Left == 2 || Right == 2 || Down == 2 || Up == 2 || yCount == 2 || xCount == 2);
+		int left = 0;
+		for (int j = minCol; j < col; j++) {
+			if (array[row, j] == color) {
+				left++;
+			}
+		}
+		int right = 0;
+		for (int j = col + 1; j <= maxCol; j++) {
+			if (array[row, j] == color) {
+				right++;
+			}
+		}
+
+		return !(above == 2 || below == 2 || left == 2 || right == 2 || horizontalCount == 2 || verticalCount == 2);
 
 	}
 
