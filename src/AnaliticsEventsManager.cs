@@ -31,9 +31,8 @@ public class AnaliticsEventsManager : MonoBehaviour
             {
                 if (eventParam.Value is int)
                 {
-                    // Firebase parameters take long and double, so values are widened before
-                    // boxing.
-                    globalParams.Add(new Parameter(eventParam.Key, (System.Int64)(int)eventParam.Value));
+                    // Firebase parameters take long and double, so ints and floats widen to them.
+                    globalParams.Add(new Parameter(eventParam.Key, (int)eventParam.Value));
                 }
                 if (eventParam.Value is string)
                 {
@@ -41,7 +40,7 @@ public class AnaliticsEventsManager : MonoBehaviour
                 }
                 if (eventParam.Value is float)
                 {
-                    globalParams.Add(new Parameter(eventParam.Key, (double)(float)eventParam.Value));
+                    globalParams.Add(new Parameter(eventParam.Key, (float)eventParam.Value));
                 }
             }
 

@@ -11,7 +11,7 @@ public class FollowAgent : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        transform.position = new Vector3(target.position.x, target.position.y, target.position.z) + Offset;
+        transform.position = target.position + Offset;
         // 0 when moving along +z faster than 0.5, otherwise 1.
         spriteAnim.SetFloat("FacingCamera", targetAgent.velocity.z > 0.5f ? 0 : 1);
         // This is squared speed: velocity (3,0,4) gives 25.

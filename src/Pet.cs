@@ -145,7 +145,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
         curCharge--;
         boostUseCount++;
     }
-    public IEnumerator BoostCatCor(Square s, int x = 3)
+    public IEnumerator BoostCatCor(Square s, int maxBlocks = 3)
     {
         // Board dragging stays blocked until the pet has returned; PetUI also refuses new boosts
         // while this is set.
@@ -162,7 +162,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
         else
         {
             anim.transform.localScale = new Vector3(-1, 1, 1);
-            to += new Vector3(phaseShift.x, phaseShift.y, phaseShift.z);
+            to += phaseShift;
         }
         float speed = 50;
         anim.SetInteger("ActionPhase", 1);
@@ -239,7 +239,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
         curCharge--;
         boostUseCount++;
     }
-    public IEnumerator BoostRabbitCor(Square s, int x = 3)
+    public IEnumerator BoostRabbitCor(Square s, int maxBlocks = 3)
     {
         int count = 0;
         anim.SetInteger("ActionPhase", 2);
@@ -267,9 +267,9 @@ public class Pet : ScriptableObject, IEquatable<Pet>
             sqs[index].light.color = Color.clear;
             yield return new WaitForSeconds(0.2f);
             count++;
-            // x counts the chosen square too, so the default of 3 breaks the target plus at most
+            // maxBlocks counts the chosen square too, so the default of 3 breaks the target plus at most
             // two random chains.
-            if (count >= x)
+            if (count >= maxBlocks)
             {
                 break;
             }
@@ -287,7 +287,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
         curCharge--;
         boostUseCount++;
     }
-    public IEnumerator BoostWolfCor(Square s, int x = 3)
+    public IEnumerator BoostWolfCor(Square s, int maxBlocks = 3)
     {
         int count = 0;
         anim.SetInteger("ActionPhase", 2);
@@ -301,7 +301,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
         s.light.color = Color.clear;
         yield return new WaitForSeconds(0.1f);
         count++;
-        // Same limit as the rabbit: the target plus up to x - 1 random solid blocks.
+        // Same limit as the rabbit: the target plus up to maxBlocks - 1 random solid blocks.
         List<Square> sqs = new List<Square>(Array.FindAll(LevelManager.instance.squaresArray, obj => obj.squareType.HasFlag(SquareType.SOLIDBLOCK)));
         while (sqs.Count > 0)
         {
@@ -315,7 +315,7 @@ public class Pet : ScriptableObject, IEquatable<Pet>
             sqs[index].light.color = Color.clear;
             yield return new WaitForSeconds(0.1f);
             count++;
-            if (count >= x)
+            if (count >= maxBlocks)
             {
                 break;
             }

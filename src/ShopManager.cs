@@ -40,15 +40,13 @@ public class ShopManager : MonoBehaviour
     {
         // The enum value indexes ShopInAppItemsEnd, so the array order must match ShopInAppItems.
         // A value past the array's end throws.
-        GameObject _go = GameObject.Instantiate(instance.ShopInAppItemsEnd[(int)shopInAppItems], PopUpManager.instance.GetPopUpObject(GameState.Shop).transform);
-        return _go;
+        return GameObject.Instantiate(instance.ShopInAppItemsEnd[(int)shopInAppItems], PopUpManager.instance.GetPopUpObject(GameState.Shop).transform);
     }
 
     public GameObject BoughtPopUp(ShopLocalItems shopLocalItems)
     {
         // The enum value indexes ShopLocalItemsEnd, so the array order must match ShopLocalItems.
-        GameObject _go = GameObject.Instantiate(instance.ShopLocalItemsEnd[(int)shopLocalItems], PopUpManager.instance.GetPopUpObject(GameState.Shop).transform);
-        return _go;
+        return GameObject.Instantiate(instance.ShopLocalItemsEnd[(int)shopLocalItems], PopUpManager.instance.GetPopUpObject(GameState.Shop).transform);
     }
 
     /// <summary>

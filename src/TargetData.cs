@@ -45,9 +45,8 @@ public class TargetDataProgress : TargetData
                 AudioManager.PlaySound(SoundID.TASK_COMPLETED);
                 isCompleted = true;
 
-                var index = -1;
                 // Index is -1 if this object is not in the level's progress list.
-                index = LevelManager.instance.targetDataProgresses
+                var index = LevelManager.instance.targetDataProgresses
                     .FindIndex(v => v == this);
                 var eventName = "TargetReached";
                 // Percentage is the share of the limit used, e.g. limit 20 with 5 left gives 15/20
@@ -58,7 +57,7 @@ public class TargetDataProgress : TargetData
                     { "tryCount", Data.saver.cntR },
                     { "index", index },
                     { "movesDone", LevelManager.instance.curLevel.limitCount - LevelManager.instance.Limit },
-                    { "percentage", ((float)LevelManager.instance.curLevel.limitCount - (float)LevelManager.instance.Limit) / (float)LevelManager.instance.curLevel.limitCount },
+                    { "percentage", ((float)LevelManager.instance.curLevel.limitCount - LevelManager.instance.Limit) / LevelManager.instance.curLevel.limitCount },
                 };
                 AnaliticsEventsManager.SendEvent(eventName, eventParams);
             }
