@@ -32,7 +32,10 @@ public class NicerOutline : BaseMeshEffect
         set {
             // Each axis is clamped to [-600, 600]; for example, (700, -5) becomes (600, -5). The
             // clamp runs before the equality check.
-            if (value.x > 600)         value.x = 600;            if (value.x < -600)         value.x = -600;            if (value.y > 600)         value.y = 600;            if (value.y < -600)         value.y = -600;
+            if (value.x > 600) value.x = 600;
+            if (value.x < -600) value.x = -600;
+            if (value.y > 600) value.y = 600;
+            if (value.y < -600) value.y = -600;
             if (m_EffectDistance == value)
                 return;
 
