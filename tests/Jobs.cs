@@ -9,12 +9,12 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// One test per job of DESIGN "The jobs", through the example program.
+/// One test per thing the game does for a player, through the example program.
 /// </summary>
 public class Jobs : Fixture
 {
 	[Fact]
-	public void J01_Start_loading_bar_map_and_intro()
+	public void Start_loading_bar_map_and_intro()
 	{
 		Start();
 		var bar = UnityEngine.Object.FindObjectOfType<PreloadManager>().LoadingBar;
@@ -35,7 +35,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J02_Play_builds_board_with_a_move_and_no_line()
+	public void Play_builds_board_with_a_move_and_no_line()
 	{
 		Boot();
 		Data.consts.pets[0].petSaver.isOpn = true;
@@ -50,7 +50,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J03_Swap_clears_line_refills_and_spends_a_move_else_slides_back()
+	public void Swap_clears_line_refills_and_spends_a_move_else_slides_back()
 	{
 		Play();
 		Paint(OneMove);
@@ -68,7 +68,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J04_Four_in_a_line_makes_a_line_piece_that_fires_on_tap()
+	public void Four_in_a_line_makes_a_line_piece_that_fires_on_tap()
 	{
 		Play();
 		Paint(FourMove);
@@ -84,7 +84,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J05_Hint_after_4s_reshuffle_and_bot()
+	public void Hint_after_4s_reshuffle_and_bot()
 	{
 		Play();
 		Paint(OneMove);
@@ -106,7 +106,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J06_Goal_counts_down_win_saves_lose_buys_moves()
+	public void Goal_counts_down_win_saves_lose_buys_moves()
 	{
 		Play();
 		Lm.Limit = 1;
@@ -132,7 +132,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J07_Cat_boost_spends_a_charge_and_without_charge_opens_shop()
+	public void Cat_boost_spends_a_charge_and_without_charge_opens_shop()
 	{
 		Boot();
 		Data.consts.pets[0].petSaver.isOpn = true;
@@ -149,7 +149,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J08_Coin_shop_lives_and_boost_through_its_pop_up()
+	public void Coin_shop_lives_and_boost_through_its_pop_up()
 	{
 		Boot();
 		Data.saver.Coins = 1000;
@@ -169,7 +169,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J09_Coin_pack_unpaid_fails_approved_pays_through_Get()
+	public void Coin_pack_unpaid_fails_approved_pays_through_Get()
 	{
 		Boot();
 		Program.Click("OpenShop");
@@ -190,7 +190,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J10_Receipt_verification_success_and_test_product()
+	public void Receipt_verification_success_and_test_product()
 	{
 		int port;
 		using (var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0))
@@ -229,7 +229,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J11_Rewarded_ad_button_ready_and_reward_on_finish()
+	public void Rewarded_ad_button_ready_and_reward_on_finish()
 	{
 		Boot();
 		Program.Click("OpenLives");
@@ -242,7 +242,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J12_Analytics_event_reaches_all_four_services()
+	public void Analytics_event_reaches_all_four_services()
 	{
 		Boot();
 		Program.Click("OpenShop");
@@ -251,7 +251,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J13_Lives_refill_after_25_minutes_with_countdown()
+	public void Lives_refill_after_25_minutes_with_countdown()
 	{
 		Boot();
 		Data.saver.lifes = 4;
@@ -264,7 +264,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J14_Sound_and_music_switches_icons_mixer_and_save()
+	public void Sound_and_music_switches_icons_mixer_and_save()
 	{
 		Boot();
 		Program.Click("OpenSettings");
@@ -282,7 +282,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J15_Stage_present_gives_pet_rewards()
+	public void Stage_present_gives_pet_rewards()
 	{
 		Boot();
 		Data.saver.stage = 1;
@@ -301,7 +301,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J16_Progress_coins_and_pets_survive_a_restart()
+	public void Progress_coins_and_pets_survive_a_restart()
 	{
 		Boot();
 		Data.saver.level = 2;
@@ -314,7 +314,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J17_Account_anonymous_google_facebook_logout()
+	public void Account_anonymous_google_facebook_logout()
 	{
 		Boot();
 		Program.Click("OpenSettings");
@@ -332,7 +332,7 @@ public class Jobs : Fixture
 	}
 
 	[Fact]
-	public void J18_Title_outline_mesh_and_privacy_link()
+	public void Title_outline_mesh_and_privacy_link()
 	{
 		Boot();
 		Assert.Equal(9 * 3 * 6, GameObject.Find("Title").GetComponent<UnityEngine.UI.Text>().vertices.Count);

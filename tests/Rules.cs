@@ -6,7 +6,7 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 /// <summary>
-/// The rules, branches and error paths the jobs rest on.
+/// The rules, branches and error paths the game rests on.
 /// </summary>
 public class Rules : Fixture
 {
