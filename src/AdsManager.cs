@@ -13,7 +13,7 @@ public class AdsManager : MonoBehaviour
     public AdsShow currentCaller;
     public UnityEvent currentFallback;
 
-    UnityEvent curentEvent;
+    UnityEvent currentEvent;
 
     void Awake()
     {
@@ -47,7 +47,7 @@ public class AdsManager : MonoBehaviour
             {
                 currentFallback = fallbackEvent;
             }
-            curentEvent = rewardedEvent;
+            currentEvent = rewardedEvent;
             var options = new ShowOptions { resultCallback = HandleShowResult };
             Advertisement.Show(adsType, options);
             return;
@@ -66,13 +66,13 @@ public class AdsManager : MonoBehaviour
             case ShowResult.Finished:
                 Debug.Log("The ad was successfully shown.");
                 AnaliticsEventsManager.SendEvent("AdsWatched");
-                curentEvent.Invoke();
+                currentEvent.Invoke();
                 break;
 
             case ShowResult.Skipped:
                 Debug.Log("The ad was skipped before reaching the end.");
                 AnaliticsEventsManager.SendEvent("AdsWatched");
-                curentEvent.Invoke();
+                currentEvent.Invoke();
                 break;
 
             case ShowResult.Failed:

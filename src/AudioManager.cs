@@ -116,8 +116,8 @@ public class AudioManager : MonoBehaviour
 
     private void Start()
     {
-        var sound = Data.SoundVolume;
-        var music = Data.MusicVolume;
+        _ = Data.SoundVolume;
+        _ = Data.MusicVolume;
     }
 
     /// <summary>
